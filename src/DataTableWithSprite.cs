@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class DataTableWithSprite : DataTable {
+
+    public Sprite[] sprite;
+
+    public DataTableWithSprite(string[][] data) : base(data) {}
+
+    /// <summary>
+    /// Looks up the row's "resource" id and returns its sprites from the shared sprite table.
+    /// </summary>
+    public Sprite[] GetSprite(int index) {
+        int idx;
+        indexes.TryGetValue(index, out idx);
+        return GameData.spriteData.GetSprite(GetInt(index, "resource"));
+    }
+}
