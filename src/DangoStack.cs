@@ -424,7 +424,7 @@ public class DangoStack : MonoBehaviour
             Dango oldbot=stack[pointer];
             Break(1);
             Destroy(oldbot.gameObject);
-            Dango newbot=MapSystem.instance.NewDango(inArea,1,i,j,k-pointer-1);
+            Dango newbot=MapSystem.instance.NewDango(inArea,1,i,j,k-pointer-1,null);
             Connect(newbot);
             GameData.thisExp--;
         }
