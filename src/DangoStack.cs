@@ -425,6 +425,7 @@ public class DangoStack : MonoBehaviour
             Break(1);
             Destroy(oldbot.gameObject);
             Dango newbot=MapSystem.instance.NewDango(inArea,1,i,j,k-pointer-1,null);
+            newbot.ToStrawberry();
             Connect(newbot);
             GameData.thisExp--;
         }

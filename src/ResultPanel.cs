@@ -22,6 +22,14 @@ public class ResultPanel : MonoBehaviour {
 	public AudioSource levelUpAudio;
 
 	public void ShowResult(int exp) {
+		int advantage = GameData.advantageData.GetInt(SaveData.randAdvantage, "type");
+		int para = GameData.advantageData.GetInt(SaveData.randAdvantage, "para");
+
+		// Advantage type 3 raises the run's coins by para percent before they are shown and paid.
+		if (advantage == 3) {
+			GameData.thisCoin = (int) (GameData.thisCoin * (1f + 1f * (float) (para) / 100f));
+		}
+
 		resPanel.SetActive(true);
 		resScore.text = GameData.score.ToString();
 		resCoin.text = GameData.thisCoin.ToString();
@@ -30,17 +38,10 @@ public class ResultPanel : MonoBehaviour {
 		// Each experience point from the run is worth 10 on the bar.
 		gainExp = exp * 10;
 
-		int advantage = GameData.advantageData.GetInt(SaveData.randAdvantage, "type");
-		int para = GameData.advantageData.GetInt(SaveData.randAdvantage, "para");
-
 		if (advantage == 1) {
 			// Advantage type 1 raises gained experience by para percent, e.g. 200 with para 25
 			// gives 250.
 			gainExp = (int) (gainExp * (1f + 1f * (float) (para) / 100f));
-		}
-
-		if (advantage == 3) {
-			GameData.thisCoin = (int) (1f + 1f * (float) (para) / 100f);
 		}
 
 		SetBar();
