@@ -73,7 +73,7 @@ public static class Scenes
         ResultPanel result = Add<ResultPanel>("Canvas");
         GameObject canvas = result.gameObject;
         camera.canvas = canvas.AddComponent<Canvas>();
-        Ads ads = canvas.AddComponent<Ads>();
+        Ads ads = Add<Ads>("Ads");
         camera.score = Label("score", canvas, "0");
 
         map.pauseButton = ButtonTo("pauseButton", canvas, map.Pause).gameObject;
