@@ -227,7 +227,7 @@ namespace UnityEngine
             foreach (var r in routines.Where(r => r.at <= frame).ToList())
             {
                 routines.Remove(r);
-                if (!r.owner.destroyed) Resume(r.owner, r.routine);
+                Resume(r.owner, r.routine);
             }
             foreach (Object o in doomed.ToList()) Kill(o);
             doomed.Clear();
