@@ -46,7 +46,8 @@ public class DangoStack : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if(GameData.isPause==0)
+        // An empty stack stays still until its death.
+        if(GameData.isPause==0&&pointer>=0)
         {
             switch(state)
         {
@@ -148,7 +149,7 @@ public class DangoStack : MonoBehaviour
 
     /// <summary>
     /// Leaves the bottom dk pieces in the cell and returns the old root. dk = 0 returns null, and
-    /// dk must not exceed pointer.
+    /// dk must not exceed pointer+1; breaking every piece leaves the stack empty.
     /// </summary>
     Dango Break(int dk)
     {
@@ -156,8 +157,11 @@ public class DangoStack : MonoBehaviour
         Dango r=stack[pointer];
         stack[pointer].transform.parent=inArea.transform;
         pointer-=dk;
-        stack[pointer].parent=null;
-        stack[pointer].transform.parent=transform;
+        if(pointer>=0)
+        {
+            stack[pointer].parent=null;
+            stack[pointer].transform.parent=transform;
+        }
         stack[pointer+1].child=null;
         inArea.dangos[i,j]=stack[pointer+1].root;
         return r;

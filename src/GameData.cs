@@ -25,18 +25,22 @@ public class GameData : MonoBehaviour
         Debug.Log(SaveData.bgmOn);
         Debug.Log(SaveData.seOn);
         
-        // The first instance persists and loads the tables once. A later copy removes only this
-        // component, not its GameObject.
+        // The first instance persists and loads the tables once. A later copy removes this
+        // component and its own sound objects, so the kept ones stay bound and play alone.
         if(instance==null)
         {
             instance=this;
             DontDestroyOnLoad(this);
             LoadData();
         }
-        else if(this!=instance) Destroy(this);
+        else if(this!=instance)
+        {
+            Destroy(bgm);
+            Destroy(sfx);
+            Destroy(this);
+            return;
+        }
 
-        // These lines run for duplicates too, so the static audio sources are rebound to the
-        // newest sfx object.
         DontDestroyOnLoad(bgm);
         DontDestroyOnLoad(sfx);
 

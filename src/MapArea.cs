@@ -88,7 +88,7 @@ public class MapArea : MonoBehaviour {
 					int height = 0;
 					// Column base height is the lower of the neighbours at i+1 and j-1, so cells
 					// hidden behind those neighbours are not drawn down to zero.
-					int h1 = (i < areaHeight - 1) ? Mathf.Max(0, maph[i+1, j]) : 0;
+					int h1 = (i < areaHeight - 1) ? Mathf.Max(0, areaMap[i + 1 + areaHeight, j]) : 0;
 					int h2 = (j > 0) ? Mathf.Max(0, maph[i, j - 1]) : 0;
 					height = Mathf.Min(h1, h2);
 

@@ -46,6 +46,17 @@ public class MapSystem : MonoBehaviour {
 		// destroyed areas.
 		areas.Clear();
 
+		GameData.vanProb = 0f;
+		GameData.marshProb = 0f;
+
+		int advantage = GameData.advantageData.GetInt(SaveData.randAdvantage, "type");
+		int para = GameData.advantageData.GetInt(SaveData.randAdvantage, "para");
+
+		// Advantage types 4 and 5 set the van and marshmallow chances from para percent, e.g. para
+		// 20 gives 0.2.
+		if (advantage == 4) GameData.vanProb = (float) para * 1.0f / 100.0f;
+		if (advantage == 5) GameData.marshProb = (float) para * 1.0f / 100.0f;
+
 		MapArea area = Instantiate(mapArea, transform).GetComponent<MapArea>();
 		areas.Add(area);
 		area.Init(1001, new int[3] { 0, 0, 0 });
@@ -85,17 +96,6 @@ public class MapSystem : MonoBehaviour {
 		GameData.score = 0;
 		GameData.thisExp = 0;
 		GameData.thisCoin = 0;
-
-		GameData.vanProb = 0f;
-		GameData.marshProb = 0f;
-
-		int advantage = GameData.advantageData.GetInt(SaveData.randAdvantage, "type");
-		int para = GameData.advantageData.GetInt(SaveData.randAdvantage, "para");
-
-		// Advantage types 4 and 5 set the van and marshmallow chances from para percent, e.g. para
-		// 20 gives 0.2.
-		if (advantage == 4) GameData.vanProb = (float) para * 1.0f / 100.0f;
-		if (advantage == 5) GameData.marshProb = (float) para * 1.0f / 100.0f;
 
 	}
 

@@ -17,7 +17,7 @@ public class ResultPanel : MonoBehaviour {
 	public Button AdButton;
 
 	public static ResultPanel instance;
-	private int gainExp;
+	private int gainExp = -1;
 
 	public AudioSource levelUpAudio;
 
@@ -84,9 +84,9 @@ public class ResultPanel : MonoBehaviour {
 
 			SetBar();
 
-		} else if (gainExp == 0) {
+		} else if (gainExp >= 0) {
 			backButton.SetActive(true);
-			gainExp--;
+			gainExp = -1;
 		}
 		
 		if (Input.GetKey(KeyCode.O)) {

@@ -92,16 +92,21 @@ public class GameTests
         Reset();
         SaveData.seOn = SaveData.bgmOn = false;
         Host.Start("title");
+        Assert.False(GameData.instance.sfx.activeSelf || GameData.instance.bgm.activeSelf);
+        SaveData.seOn = true;
+        Host.Start("title");
         GameData data = GameData.instance;
         DataTable areas = GameData.areaData;
-        Assert.False(data.sfx.activeSelf || data.bgm.activeSelf);
-        Assert.Same(data.sfx.transform.Find("jump").GetComponent<AudioSource>(), GameData.jumpAudio);
-        SaveData.seOn = true;
+        AudioSource jump = data.sfx.transform.Find("jump").GetComponent<AudioSource>();
+        Assert.Same(jump, GameData.jumpAudio);
+        SaveData.bgmOn = true;
         SceneManager.LoadScene("title");
-        Do("1");
+        Do("2");
         Assert.Same(data, GameData.instance);
         Assert.Same(areas, GameData.areaData);
-        Assert.True(GameObject.Find("jump").GetComponent<AudioSource>() == GameData.jumpAudio);
+        Assert.Same(jump, GameData.jumpAudio);
+        // The second title's music went with its copy of GameData; the kept one is still off.
+        Assert.Null(GameObject.Find("bgm"));
         Do("click startButton", "21");
         Assert.Equal("main", Host.scene);
         Assert.True(GameData.buttonAudio.isPlaying && GameData.jumpAudio.isPlaying);
@@ -152,6 +157,14 @@ public class GameTests
         Do("key D", "20");
         Assert.Equal(1, Stack.root.height);
         Assert.Equal("die", State(bottom).playing);
+        Run();
+        Do("21");
+        bottom = Stack.root;
+        Do("key D", "20");
+        Vector3 landed = Stack.transform.localPosition;
+        Assert.Equal("die", State(bottom).playing);
+        Assert.Contains("[reviveButton]", Do("31"));
+        Assert.Equal(landed, Stack.transform.localPosition);
         Run(1, 1, 2);
         Do("21", "key D", "20");
         Assert.Equal(2, Stack.root.height);
@@ -241,6 +254,7 @@ public class GameTests
     {
         string screen = Result(2);
         Assert.Contains("resScore: 6\nresCoin: 2\nlevelText: Lv.1", screen);
+        Assert.DoesNotContain("[backButton]", screen);
         Assert.Equal(3, SaveData.coin);
         Assert.Contains(SaveData.randAdvantage, new[] { 0, 1 });
         RectTransform bar = ResultPanel.instance.expBarRT;
@@ -255,6 +269,13 @@ public class GameTests
         Assert.Equal(1, SaveData.level);
         Do("click closeButton", "click backButton");
         Assert.Equal("title", Host.scene);
+        // At the top level the gain stops at the cap, and the way back still opens.
+        Run(3);
+        Do("230");
+        SaveData.level = 10;
+        SaveData.exp = 249;
+        Assert.Contains("[backButton]", Do("click resultButton", "1"));
+        Assert.Equal(250, SaveData.exp);
     }
 
     [Fact]
@@ -281,6 +302,7 @@ public class GameTests
         Do("20");
         Assert.Equal(new[] { 2, 5 }, new[] { SaveData.level, SaveData.exp });
         var coins = new List<int>();
+        var piles = new List<(int advantage, int type)>();
         for (int advantage = 0; advantage <= 5; advantage++)
         {
             Reset(3);
@@ -288,9 +310,14 @@ public class GameTests
             Host.Start("title");
             Do("click startButton", "1");
             coins.Add(Coins(Stack.reviveArea.prevArea));
+            for (MapArea area = Stack.reviveArea.prevArea; area != null; area = area.nextArea)
+                foreach (Dango dango in area.dangos) if (dango != null) piles.Add((advantage, dango.type));
             Assert.Equal(advantage == 4 ? 0.2f : 0, GameData.vanProb);
             Assert.Equal(advantage == 5 ? 0.2f : 0, GameData.marshProb);
         }
         Assert.True(coins[2] > coins[0]);
+        // The start's five areas take their sweets from the run's own advantage, not the last run's.
+        int Piles(int advantage, int type) => piles.FindAll(p => p == (advantage, type)).Count;
+        Assert.True(Piles(4, 2) > Piles(0, 2) && Piles(5, 3) > Piles(0, 3));
     }
 }
