@@ -302,7 +302,7 @@ public class GameTests
         Do("20");
         Assert.Equal(new[] { 2, 5 }, new[] { SaveData.level, SaveData.exp });
         var coins = new List<int>();
-        var piles = new List<(int advantage, int type)>();
+        var piles = new int[6, 4];
         for (int advantage = 0; advantage <= 5; advantage++)
         {
             Reset(3);
@@ -311,13 +311,12 @@ public class GameTests
             Do("click startButton", "1");
             coins.Add(Coins(Stack.reviveArea.prevArea));
             for (MapArea area = Stack.reviveArea.prevArea; area != null; area = area.nextArea)
-                foreach (Dango dango in area.dangos) if (dango != null) piles.Add((advantage, dango.type));
+                foreach (Dango dango in area.dangos) if (dango != null) piles[advantage, dango.type]++;
             Assert.Equal(advantage == 4 ? 0.2f : 0, GameData.vanProb);
             Assert.Equal(advantage == 5 ? 0.2f : 0, GameData.marshProb);
         }
         Assert.True(coins[2] > coins[0]);
         // The start's five areas take their sweets from the run's own advantage, not the last run's.
-        int Piles(int advantage, int type) => piles.FindAll(p => p == (advantage, type)).Count;
-        Assert.True(Piles(4, 2) > Piles(0, 2) && Piles(5, 3) > Piles(0, 3));
+        Assert.True(piles[4, 2] > piles[0, 2] && piles[5, 3] > piles[0, 3]);
     }
 }
