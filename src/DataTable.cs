@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// </summary>
 public class DataTable {
 
-    protected Dictionary<int, int> indexes = new Dictionary<int, int>();
+    private Dictionary<int, int> indexes = new Dictionary<int, int>();
     private Dictionary<string, int> columns = new Dictionary<string, int>();
     private string[][] data;
 

@@ -10,8 +10,6 @@ public class DataTableWithSprite : DataTable {
     /// Looks up the row's "resource" id and returns its sprites from the shared sprite table.
     /// </summary>
     public Sprite[] GetSprite(int index) {
-        int idx;
-        indexes.TryGetValue(index, out idx);
         return GameData.spriteData.GetSprite(GetInt(index, "resource"));
     }
 }

@@ -91,7 +91,6 @@ public class GameData : MonoBehaviour
     {
         // Picks uniformly among the current level's candidates; an empty list throws.
         int[] cand=upgradeData.GetIntList(SaveData.level,"advantage");
-        int randdd=Random.Range(0,cand.Length);
-        SaveData.randAdvantage=cand[randdd];
+        SaveData.randAdvantage=cand[Random.Range(0,cand.Length)];
     }
 }
