@@ -14,7 +14,7 @@ public class CameraController : MonoBehaviour
     void Start()
     {
         // Scales UI against a 720-pixel-wide reference; a 1080-wide screen gives a factor of 1.5.
-        canvas.scaleFactor=Screen.width*1f/720f;
+        canvas.scaleFactor=Screen.width/720f;
         dangoStack=MapSystem.instance.dangoStack;
     }
 

@@ -304,12 +304,12 @@ public class DangoStack : MonoBehaviour
             GameData.jumpAudio.Play();
         Vector3 orig=gameObject.transform.localPosition;
         Vector3 formation=MapSystem.IJK2XYZ2(new Vector3(i,j,k),inArea);
-        dx=(formation.x-orig.x)*1.0f/jumpTime;
+        dx=(formation.x-orig.x)/jumpTime;
         dyc=formation.y;
-        dyb=(orig.y-formation.y+dya*jumpTime*jumpTime)*1.0f/jumpTime;
-        dz=(formation.z-orig.z)*1.0f/jumpTime;
+        dyb=(orig.y-formation.y+dya*jumpTime*jumpTime)/jumpTime;
+        dz=(formation.z-orig.z)/jumpTime;
         dzc=formation.z;
-        dzb=(orig.z-formation.z-dza*jumpTime*jumpTime)*1.0f/jumpTime;
+        dzb=(orig.z-formation.z-dza*jumpTime*jumpTime)/jumpTime;
 
         dt=jumpTime;
         this.i=i;this.j=j;this.k=k;
@@ -387,8 +387,8 @@ public class DangoStack : MonoBehaviour
         k--;
         Vector3 orig=gameObject.transform.localPosition;
         Vector3 tar=MapSystem.IJK2XYZ2(new Vector3(i,j,k),inArea);
-        dy=(tar.y-orig.y)*1.0f/dropTime;
-        dz=(tar.z-orig.z)*1.0f/dropTime;
+        dy=(tar.y-orig.y)/dropTime;
+        dz=(tar.z-orig.z)/dropTime;
         dt=dropTime;
         state=State.Drop;
     }

@@ -126,7 +126,7 @@ public class MapArea : MonoBehaviour {
 					if (advantage == 2) {
 						// Advantage type 2 scales the coin chance by para percent, e.g. para 50
 						// gives 0.3 * 1.5 = 0.45.
-						threshold *= 1 + (float) para * 1.0f / 100.0f;
+						threshold *= 1 + para / 100.0f;
 					}
 
 					Debug.Log(probability.ToString() + "," + threshold.ToString());

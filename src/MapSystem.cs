@@ -8,8 +8,8 @@ public class MapSystem : MonoBehaviour {
 	/// <summary>
 	/// Ratios of a block's vertical face and slope to its 143-pixel width, used by IJK2XYZ.
 	/// </summary>
-	private static float blockHeight = (float) 70 / (float) 143;
-	private static float blockTan = (float) 80 / (float) 143;
+	private static float blockHeight = 70f / 143f;
+	private static float blockTan = 80f / 143f;
 	
 	private static List<MapArea> areas = new List<MapArea>();
 	
@@ -54,8 +54,8 @@ public class MapSystem : MonoBehaviour {
 
 		// Advantage types 4 and 5 set the van and marshmallow chances from para percent, e.g. para
 		// 20 gives 0.2.
-		if (advantage == 4) GameData.vanProb = (float) para * 1.0f / 100.0f;
-		if (advantage == 5) GameData.marshProb = (float) para * 1.0f / 100.0f;
+		if (advantage == 4) GameData.vanProb = para / 100.0f;
+		if (advantage == 5) GameData.marshProb = para / 100.0f;
 
 		MapArea area = Instantiate(mapArea, transform).GetComponent<MapArea>();
 		areas.Add(area);

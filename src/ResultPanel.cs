@@ -27,7 +27,7 @@ public class ResultPanel : MonoBehaviour {
 
 		// Advantage type 3 raises the run's coins by para percent before they are shown and paid.
 		if (advantage == 3) {
-			GameData.thisCoin = (int) (GameData.thisCoin * (1f + 1f * (float) (para) / 100f));
+			GameData.thisCoin = (int) (GameData.thisCoin * (1f + para / 100f));
 		}
 
 		resPanel.SetActive(true);
@@ -41,7 +41,7 @@ public class ResultPanel : MonoBehaviour {
 		if (advantage == 1) {
 			// Advantage type 1 raises gained experience by para percent, e.g. 200 with para 25
 			// gives 250.
-			gainExp = (int) (gainExp * (1f + 1f * (float) (para) / 100f));
+			gainExp = (int) (gainExp * (1f + para / 100f));
 		}
 
 		SetBar();
@@ -58,7 +58,7 @@ public class ResultPanel : MonoBehaviour {
 
 	void SetBar() {
 		// Bar slides from -466 (empty) to 0 (full) by the fraction of this level's requirement.
-		float ratio = (float) SaveData.exp / (float) GameData.upgradeData.GetInt(SaveData.level, "exp");
+		float ratio = (float) SaveData.exp / GameData.upgradeData.GetInt(SaveData.level, "exp");
 		expBarRT.anchoredPosition = new Vector2(ratio * 466 - 466, 0);
 	}
 
