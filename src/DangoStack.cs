@@ -196,16 +196,16 @@ public class DangoStack : MonoBehaviour
     {
         // Every step attempt scores, including a fatal one.
         GameData.score++;
-        int[] tarArea=new int[]{i+dShift[d,0],j+dShift[d,1]};
-        Point visited=MapSystem.Visit(new Point(inArea,tarArea[0],tarArea[1]));
+        int[] tarCell=new int[]{i+dShift[d,0],j+dShift[d,1]};
+        Point visited=MapSystem.Visit(new Point(inArea,tarCell[0],tarCell[1]));
 
         if(visited.inArea==null)
         {
             #pragma warning disable
             // When there is no area at the target, a new one is anchored so that the target cell
             // lies one level below the root.
-            MapArea newArea=MapSystem.instance.NewMapArea(1000,new int[]{ tarArea[0]+inArea.anchor[0]-inArea.startPoint[0],
-                                                                        tarArea[1]+inArea.anchor[1]-inArea.startPoint[1],
+            MapArea newArea=MapSystem.instance.NewMapArea(1000,new int[]{ tarCell[0]+inArea.anchor[0]-inArea.startPoint[0],
+                                                                        tarCell[1]+inArea.anchor[1]-inArea.startPoint[1],
                                                                         k-pointer+inArea.anchor[2]-1});
             newArea.prevArea=inArea;
             #pragma warning restore
@@ -220,7 +220,7 @@ public class DangoStack : MonoBehaviour
         }
         else
         {
-            tarHeight=inArea.GetHeight(tarArea[0],tarArea[1]);
+            tarHeight=inArea.GetHeight(tarCell[0],tarCell[1]);
         }
 
         // A target above the top stuns the stack and kills it in 30 frames. A target between root
@@ -239,9 +239,9 @@ public class DangoStack : MonoBehaviour
                 Dango b=Break(tarHeight-globalk+pointer);
                 b.Stun();
                 inArea=visited.inArea;
-                tarArea[0]=visited.i;
-                tarArea[1]=visited.j;
-                JumpTo(tarArea[0],tarArea[1],globalk-inArea.anchor[2]+1);
+                tarCell[0]=visited.i;
+                tarCell[1]=visited.j;
+                JumpTo(tarCell[0],tarCell[1],globalk-inArea.anchor[2]+1);
             }
         }
         else
@@ -271,8 +271,8 @@ public class DangoStack : MonoBehaviour
 
             k=globalk-visited.inArea.anchor[2];
             inArea=visited.inArea;
-            tarArea[0]=visited.i;
-            tarArea[1]=visited.j;
+            tarCell[0]=visited.i;
+            tarCell[1]=visited.j;
 
             // The gap is measured between the root and the target. A gap of 0 lands one level up,
             // 1 lands level, and anything more lands one lower, with OnDropDone then falling one
@@ -290,7 +290,7 @@ public class DangoStack : MonoBehaviour
                     break;
             }
 
-            JumpTo(tarArea[0],tarArea[1],tarHeight);
+            JumpTo(tarCell[0],tarCell[1],tarHeight);
             
             
         }
@@ -303,13 +303,13 @@ public class DangoStack : MonoBehaviour
         if(SaveData.seOn)
             GameData.jumpAudio.Play();
         Vector3 orig=gameObject.transform.localPosition;
-        Vector3 formation=MapSystem.IJK2XYZ2(new Vector3(i,j,k),inArea);
-        dx=(formation.x-orig.x)/jumpTime;
-        dyc=formation.y;
-        dyb=(orig.y-formation.y+dya*jumpTime*jumpTime)/jumpTime;
-        dz=(formation.z-orig.z)/jumpTime;
-        dzc=formation.z;
-        dzb=(orig.z-formation.z-dza*jumpTime*jumpTime)/jumpTime;
+        Vector3 tar=MapSystem.IJK2XYZ2(new Vector3(i,j,k),inArea);
+        dx=(tar.x-orig.x)/jumpTime;
+        dyc=tar.y;
+        dyb=(orig.y-tar.y+dya*jumpTime*jumpTime)/jumpTime;
+        dz=(tar.z-orig.z)/jumpTime;
+        dzc=tar.z;
+        dzb=(orig.z-tar.z-dza*jumpTime*jumpTime)/jumpTime;
 
         dt=jumpTime;
         this.i=i;this.j=j;this.k=k;
