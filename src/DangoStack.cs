@@ -213,7 +213,6 @@ public class DangoStack : MonoBehaviour
         }
 
         int tarHeight;
-        Point cur=new Point(inArea,i,j);
         if(visited.inArea!=inArea)
         {
             tarHeight=visited.inArea.GetHeight(visited.i,visited.j);
