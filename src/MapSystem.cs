@@ -87,7 +87,7 @@ public class MapSystem : MonoBehaviour {
 		}
 
 		GameObject dangostack = Instantiate(dangoStackPrefab, transform);
-		dangoStack = dangostack.gameObject.GetComponent<DangoStack>();
+		dangoStack = dangostack.GetComponent<DangoStack>();
 		// The stack is handed the root of the pile, so curDango must be non-null: an empty
 		// initStack fails here.
 		dangoStack.Init(area, 1, 0, height, curDango.root);
@@ -135,7 +135,7 @@ public class MapSystem : MonoBehaviour {
 
 	public MapArea NewMapArea(int id, int[] anchor) {
 		GameObject newMapArea = Instantiate(mapAreaPrefab, transform);
-		MapArea newMapAreaScript = newMapArea.gameObject.GetComponent<MapArea>();
+		MapArea newMapAreaScript = newMapArea.GetComponent<MapArea>();
 		newMapAreaScript.Init(id, new int[3] {anchor[0], anchor[1], anchor[2]});
 		areas.Add(newMapAreaScript);
 
@@ -169,7 +169,7 @@ public class MapSystem : MonoBehaviour {
 			newDango.transform.localScale = new Vector3(-1, 1, 1);
 		}
 
-		Dango newDangoScript = newDango.gameObject.GetComponent<Dango>();
+		Dango newDangoScript = newDango.GetComponent<Dango>();
 
 		newDangoScript.Init(area, type, i, j, k, parent);
 		
@@ -232,7 +232,7 @@ public class MapSystem : MonoBehaviour {
 
 			Destroy(dangoStack.gameObject);
 			GameObject dangostack = Instantiate(dangoStackPrefab, transform);
-			dangoStack = dangostack.gameObject.GetComponent<DangoStack>();
+			dangoStack = dangostack.GetComponent<DangoStack>();
 			// The revived stack restarts as a single type 1 sweet one cell above the start point
 			// of the recorded area.
 			Dango curDango = NewDango(newarea, 1, newarea.startPoint[0], newarea.startPoint[1], newarea.startPoint[2] + 1, null);

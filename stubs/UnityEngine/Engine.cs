@@ -69,7 +69,6 @@ namespace UnityEngine
             Host.objects.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         internal bool Live => !destroyed && active && (transform.parent == null || transform.parent.gameObject.Live);
 
